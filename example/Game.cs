@@ -33,8 +33,14 @@ public class Game
                 EngineHost.Run(0.5f);
                 break;
             case "call": Call(arg); break;
-            case "key": EngineHost.PressKey(Enum.Parse<KeyCode>(arg)); break;
-            case "wait": EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+            case "key":
+                if (Enum.TryParse(arg, out KeyCode key) && Enum.IsDefined(key)) EngineHost.PressKey(key);
+                else EngineHost.Out.WriteLine("Unknown key: " + arg);
+                break;
+            case "wait":
+                if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) EngineHost.Run(seconds);
+                else EngineHost.Out.WriteLine("Not a number: " + arg);
+                break;
             case "show": Show(); break;
             case "pause": EngineHost.SendApplicationPause(true); break;
             case "resume": EngineHost.SendApplicationPause(false); break;
@@ -80,17 +86,18 @@ public class Game
         return true;
     }
 
-    /// <summary>The panels on screen, each Text shown, the progress bar, the stair index and the saved prefs.</summary>
+    /// <summary>The panels on screen, each Text shown, the progress bar, the stair index and the saved prefs,
+    /// each as far as the scene has it.</summary>
     void Show()
     {
         UIManager ui = UIManager.Instance;
-        EngineHost.Out.WriteLine("Panels: " + string.Join(", ", ui.listOfPanels
+        if (ui != null) EngineHost.Out.WriteLine("Panels: " + string.Join(", ", ui.listOfPanels
             .Where(p => p.panel.activeInHierarchy && OnScreen(p.panel.transform)).Select(p => p.key)));
         foreach (Text text in UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>())
             if (OnScreen(text.transform)) EngineHost.Out.WriteLine(text.name + ": " + text.text);
-        Image bar = (Image)Scenes.FieldOf(ui, "imgBar").GetValue(ui);
-        EngineHost.Out.WriteLine("Progress: " + bar.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
-        EngineHost.Out.WriteLine("Stair: " + BaseController.Instance.GetCurrentIndex());
+        if (ui != null && Scenes.FieldOf(ui, "imgBar").GetValue(ui) is Image bar && bar != null)
+            EngineHost.Out.WriteLine("Progress: " + bar.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+        if (BaseController.Instance != null) EngineHost.Out.WriteLine("Stair: " + BaseController.Instance.GetCurrentIndex());
         EngineHost.Out.WriteLine("Prefs: " + string.Join(", ", PlayerPrefs.All.Select(p => p.Key + "=" + p.Value)));
     }
 }
