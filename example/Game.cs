@@ -95,8 +95,8 @@ public class Game
             .Where(p => p.panel.activeInHierarchy && OnScreen(p.panel.transform)).Select(p => p.key)));
         foreach (Text text in UnityEngine.Object.FindObjectsOfType(typeof(Text)).Cast<Text>())
             if (OnScreen(text.transform)) EngineHost.Out.WriteLine(text.name + ": " + text.text);
-        if (ui != null && Scenes.FieldOf(ui, "imgBar").GetValue(ui) is Image bar && bar != null)
-            EngineHost.Out.WriteLine("Progress: " + bar.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+        if (ui != null) EngineHost.Out.WriteLine("Progress: " + ((Image)Scenes.FieldOf(ui, "imgBar").GetValue(ui))
+            .fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
         if (BaseController.Instance != null) EngineHost.Out.WriteLine("Stair: " + BaseController.Instance.GetCurrentIndex());
         EngineHost.Out.WriteLine("Prefs: " + string.Join(", ", PlayerPrefs.All.Select(p => p.Key + "=" + p.Value)));
     }
