@@ -10,10 +10,12 @@ using UnityEngine.UI;
 
 public class Game
 {
+    public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>
+        { ["Main"] = Scenes.BuildMain, ["Screenshots"] = Scenes.BuildScreenshots };
+
     public Game(string scene, int? seed, string prefsFile)
     {
-        EngineHost.RegisterScene("Main", Scenes.BuildMain);
-        EngineHost.RegisterScene("Screenshots", Scenes.BuildScreenshots);
+        foreach (KeyValuePair<string, Action> builder in SceneBuilders) EngineHost.RegisterScene(builder.Key, builder.Value);
         PlayerPrefs.File = prefsFile;
         if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
         EngineHost.Launch(scene);
@@ -52,12 +54,12 @@ public class Game
     // call Type[@object].Method [argument]: later parameters get their defaults.
     void Call(string spec)
     {
-        string[] parts = spec.Split(' ', 2);
+        string[] parts = (spec ?? "").Split(' ', 2);
         int dot = parts[0].LastIndexOf('.');
-        string[] target = parts[0].Substring(0, dot).Split('@');
+        string[] target = parts[0].Substring(0, Math.Max(dot, 0)).Split('@');
         string methodName = parts[0].Substring(dot + 1);
         string arg = parts.Length > 1 ? parts[1] : null;
-        Type type = typeof(GameplayManager).Assembly.GetType(target[0]);
+        Type type = target[0] == "" ? null : typeof(GameplayManager).Assembly.GetType(target[0]);
         Component component = type == null ? null : UnityEngine.Object.FindObjectsOfType(type).Cast<Component>()
             .FirstOrDefault(c => target.Length == 1 || c.name == target[1]);
         MethodInfo method = component == null ? null : type.GetMethods()
@@ -68,9 +70,18 @@ public class Game
             EngineHost.Out.WriteLine("Nothing to call: " + parts[0]);
             return;
         }
-        object[] args = method.GetParameters().Select((p, i) => i == 0 && arg != null
-            ? Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture)
-            : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+        object[] args;
+        try
+        {
+            args = method.GetParameters().Select((p, i) => i == 0 && arg != null
+                ? Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture)
+                : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+        }
+        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+        {
+            EngineHost.Out.WriteLine("Cannot convert to " + method.GetParameters()[0].ParameterType.Name + ": " + arg);
+            return;
+        }
         try { method.Invoke(component, args); }
         catch (TargetInvocationException e) { EngineHost.Out.WriteLine("Exception: " + e.InnerException.Message); }
         int loads = EngineHost.SceneLoads;

@@ -4,16 +4,21 @@ using System;
 
 public static class Program
 {
-    public static void Main(string[] args)
+    public static int Main(string[] args)
     {
         string scene = "Main", prefs = null;
         int? seed = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--scene") scene = args[i + 1];
-            else if (args[i] == "--seed") seed = int.Parse(args[i + 1]);
+            else if (args[i] == "--seed")
+            {
+                if (!int.TryParse(args[i + 1], out int n)) return Fail("Not a number: " + args[i + 1]);
+                seed = n;
+            }
             else if (args[i] == "--prefs") prefs = args[i + 1];
         }
+        if (!Game.SceneBuilders.ContainsKey(scene)) return Fail("Unknown scene: " + scene);
         Game game = new Game(scene, seed, prefs);
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -21,5 +26,12 @@ public static class Program
             Console.WriteLine("> " + line);
             game.Run(line);
         }
+        return 0;
+    }
+
+    static int Fail(string message)
+    {
+        Console.Error.WriteLine(message);
+        return 1;
     }
 }
