@@ -252,6 +252,7 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
+        public static int Min(int a, int b) => a < b ? a : b;
 
         // Relative tolerance of 1e-6, with a tiny absolute floor near zero.
         public static bool Approximately(float a, float b) =>
