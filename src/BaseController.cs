@@ -457,7 +457,7 @@ public class BaseController : MonoBehaviour
 
         if (nNum <= 0)
         {
-            nRange = UnityEngine.Random.Range(4, nDiv);
+            nRange = UnityEngine.Random.Range(Mathf.Min(4, nDiv - 1), nDiv);
         }
         else
         {
@@ -476,7 +476,7 @@ public class BaseController : MonoBehaviour
 
         if (nNum <= 0)
         {
-            nDiamondRange = UnityEngine.Random.Range(2, nDiv);
+            nDiamondRange = UnityEngine.Random.Range(Mathf.Min(2, nDiv - 1), nDiv);
         }
         else
         {
@@ -518,7 +518,7 @@ public class BaseController : MonoBehaviour
             case 2:
                 if (n_num == 0)
                 {
-                    nFollowerRange = UnityEngine.Random.Range(5, nUnoccupiedIndexes.Count / 2);
+                    nFollowerRange = UnityEngine.Random.Range(Mathf.Min(5, nUnoccupiedIndexes.Count / 2 - 1), nUnoccupiedIndexes.Count / 2);
                 }
                 else
                 {
@@ -528,7 +528,7 @@ public class BaseController : MonoBehaviour
             case 3:
                 if (n_num == 0)
                 {
-                    nFollowerRange = UnityEngine.Random.Range(5, nUnoccupiedIndexes.Count / 3);
+                    nFollowerRange = UnityEngine.Random.Range(Mathf.Min(5, nUnoccupiedIndexes.Count / 3 - 1), nUnoccupiedIndexes.Count / 3);
                 }
                 else if (n_num == 1)
                 {

@@ -120,9 +120,9 @@ public class JobTests : System.IDisposable
     {
         Play box = new Play("Level=4 HighestLevel=4", 6);
         box.Run(Play.StartRound);
-        string printed = box.Run(Enumerable.Repeat("tap", 9).Append("wait 3").ToArray());
+        string printed = box.Run(Enumerable.Repeat("tap", 7).Append("wait 3").ToArray());
         Assert.Contains("Sound: Fall", printed);
-        Assert.Equal(9 + 1, printed.Split('\n').Count(l => l.Trim() == "Vibrate"));
+        Assert.Equal(7 + 1, printed.Split('\n').Count(l => l.Trim() == "Vibrate"));
         Assert.True(GameplayManager.Instance.isGameOver);
         Assert.Equal("Home, GamePlay, Revive", box.Shown("Panels"));
 
@@ -170,7 +170,7 @@ public class JobTests : System.IDisposable
     {
         Play play = new Play("Level=4 HighestLevel=4", 6);
         play.Run(Play.StartRound);
-        play.Taps(9);
+        play.Taps(7);
         play.Run("wait 1");
 
         Assert.Contains("IronSource: rewarded video shown", play.Run("call GameplayManager.RewardedVideoReviveClicked"));
@@ -178,7 +178,7 @@ public class JobTests : System.IDisposable
         Assert.Equal(1, Play.Pref("DidRevive"));
         Assert.True(Character().activeSelf);
         play.Taps(1);
-        Assert.Equal("10", play.Shown("Stair"));
+        Assert.Equal("8", play.Shown("Stair"));
 
         // The falling stairs go on; the next loss offers no revive and resets the saved score.
         play.Run("wait 15");

@@ -42,9 +42,9 @@ public class RuleTests
         Assert.Equal(boxes + thorns, kinds.Count);
         Assert.Equal(5, gems.Count);
         Assert.InRange(birds.Count, 1, 3);
-        // Items and stair hurdles take even landings, each item its own up to level 2 (from level 3 a long
-        // row of boxes can start its first range [4, n) above n and put two boxes on one landing).
-        if (level < 3) Assert.Equal(kinds.Count + boosts.Count + gems.Count + birds.Count, bc.dictOccupants.Count);
+        // Items and stair hurdles take even landings, each item its own (level 11 has rows of boxes
+        // too long for the first one's range to start at 4).
+        Assert.Equal(kinds.Count + boosts.Count + gems.Count + birds.Count, bc.dictOccupants.Count);
         Assert.All(bc.dictOccupants.Keys.Concat(stairHurdles), i => Assert.Equal(0, i % 2));
         Assert.Empty(stairHurdles.Intersect(bc.dictOccupants.Keys));
         if (level == 1)
