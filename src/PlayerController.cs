@@ -844,8 +844,9 @@ public class PlayerController : MonoBehaviour
     IEnumerator Win_Routine()
     {
         float t = 0f;
+        isBoosted = false;
 
-        if (transform.position != nextpos)
+        while (transform.position != nextpos)
         {
             t += Time.smoothDeltaTime * 0.01f;
             transform.position = Vector3.MoveTowards(transform.position, nextpos, Mathf.SmoothStep(0, 0.25f, t));
@@ -854,10 +855,10 @@ public class PlayerController : MonoBehaviour
             yield return null;
         }
 
-        isBoosted = false;
         t = 0f;
         nextpos = new Vector3(transform.position.x, transform.position.y - .5f, transform.position.z);
         transform.GetComponent<BoxCollider>().center = new Vector2(0f, 0.6f);
+        transform.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
         yield return new WaitForSeconds(0f);
 
         while (transform.position != nextpos)

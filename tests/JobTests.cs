@@ -200,6 +200,12 @@ public class JobTests : System.IDisposable
         Assert.False(BaseController.Instance.GetStairByIndex(24).GetComponent<MeshRenderer>().enabled);
         Assert.True(BaseController.Instance.GetStairByIndex(30).GetComponent<MeshRenderer>().enabled);
         Assert.NotNull(Object.FindObjectOfType<StairBreakHandler>());
+
+        // A boost that carries past the top ends on the winning spot and clears the stage.
+        Vector3 winning = BaseController.Instance.GetWinningPosition();
+        play.Run("call PlayerController.Boost", "wait 20");
+        Assert.Equal(winning, PlayerController.Instance.transform.position);
+        Assert.Equal("Home, GamePlay, StageClear", play.Shown("Panels"));
     }
 
     [Fact]
