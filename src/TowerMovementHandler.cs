@@ -42,9 +42,9 @@ public class TowerMovementHandler : MonoBehaviour {
 	public void EndFollowers (){
 		goFollowerParent.GetComponent<FollowerHandler> ().ReturnPreviousState ();
 		PlayerController.Instance.ResetFollowerPosition ();
-		if (GameplayManager.Instance.GetLevel () == 1) {
+		if (GameplayManager.Instance.GetLevel () == 2) {
 			anim.SetBool ("Animate50", false);
-		} else if (GameplayManager.Instance.GetLevel () == 2) {
+		} else if (GameplayManager.Instance.GetLevel () == 3) {
 			anim.SetBool ("Animate70", false);
 		} else {
 			anim.SetBool ("Animate", false);
@@ -56,10 +56,10 @@ public class TowerMovementHandler : MonoBehaviour {
 
 	public void StartPreparation(){
 		PlayerController.Instance.PrepareTransitionFollowers ();
-		if (GameplayManager.Instance.GetLevel () <= 2) {
+		if (GameplayManager.Instance.GetLevel () == 2) {
 			anim.enabled = true;
 			anim.SetBool ("PrepareTransition50", true);
-		} else if (GameplayManager.Instance.GetLevel () <= 3) {
+		} else if (GameplayManager.Instance.GetLevel () == 3) {
 			anim.enabled = true;
 			anim.SetBool ("PrepareTransition70", true);
 		} else {

@@ -246,6 +246,13 @@ public class JobTests : System.IDisposable
         Assert.True(GameplayManager.Instance.isGameStarted);
         play.Taps(1);
         Assert.Equal("1", play.Shown("Stair"));
+
+        // From the first tower the clips' flags are the 50-stair ones, and each is cleared again.
+        Play first = new Play();
+        first.Run("wait 1", "call GameplayManager.ShowStageClear", "call GameplayManager.NextLevel", "wait 2", "call TowerMovementHandler.EndPrepAnim",
+            "call TowerMovementHandler.EndOutAnim", "call TowerMovementHandler.EndInAnim", "call TowerMovementHandler.EndFollowers");
+        Animator anim = Play.Field<Animator>(Object.FindObjectOfType<TowerMovementHandler>(), "anim");
+        Assert.False(anim.GetBool("PrepareTransition50") || anim.GetBool("Animate50"));
     }
 
     [Fact]
