@@ -868,10 +868,15 @@ public class GameplayManager : MonoBehaviour
     /// <summary>
     /// Unlocks the skin after the index saved in "UnlockedSkinIndex" rather than a random one. For
     /// example, a stored 2 unlocks 3 and saves 3, and with nothing stored the first call unlocks
-    /// index 1.
+    /// index 1. Once the last skin's index is stored, nothing happens.
     /// </summary>
     public void AddSkinRewardVideo()
     {
+        if (PlayerPrefs.GetInt("UnlockedSkinIndex", 0) + 1 >= goSkinList.Count)
+        {
+            return;
+        }
+
         mainmenu.BuySkinByDiamondsClicked();
 
         nCurrentUnlockedSkinIndex = PlayerPrefs.GetInt("UnlockedSkinIndex", 0);
@@ -881,12 +886,18 @@ public class GameplayManager : MonoBehaviour
         goSkinList[nCurrentUnlockedSkinIndex].gameObject.GetComponent<SkinHandler>().ChangeItemState(SkinHandler.ItemState.Unlocked);
         goSkinList[nCurrentUnlockedSkinIndex].gameObject.GetComponent<SkinHandler>().ChangeButtonState(SkinHandler.ButtonState.UnSelected);
 
+        goUnlockedSkinList.Add(goSkinList[nCurrentUnlockedSkinIndex]);
+        goUnlockableSkinList.Remove(goSkinList[nCurrentUnlockedSkinIndex]);
+
         goCurrentUnlockedSkin = goSkinList[nCurrentUnlockedSkinIndex].gameObject;
 
         imgUnlockSkinPreview.sprite = goSkinList[nCurrentUnlockedSkinIndex].GetComponent<SkinHandler>().GetImage().sprite;
         imgUnlockShadowPreview.sprite = goSkinList[nCurrentUnlockedSkinIndex].GetComponent<SkinHandler>().GetImage().sprite;
 
         PlayerPrefs.SetInt("UnlockedSkinIndex", nCurrentUnlockedSkinIndex);
+        PlayerPrefs.SetInt("UnlockedSkin" + nCurrentUnlockedSkinIndex, 1);
+
+        CheckUnlockableCount();
     }
 
     /// <summary>

@@ -344,6 +344,9 @@ public class JobTests : System.IDisposable
         play.Run("call GameplayManager.AddSkinRewardVideo");
         Assert.Equal(1, Play.Pref("UnlockedSkinIndex"));
         Assert.Equal(SkinHandler.ItemState.Unlocked, Skin(1).CurrentItemState);
+        Assert.Equal(1, Play.Pref("UnlockedSkin1"));
+        // With the last skin's index stored there is nothing left to unlock.
+        Assert.DoesNotContain("Exception", new Play("UnlockedSkinIndex=5").Run("call GameplayManager.AddSkinRewardVideo"));
     }
 
     [Fact]
