@@ -75,7 +75,7 @@ public class FadeManager : MonoBehaviour
 
         while (count < 1f)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             TextLabel.color = new Color(1, 1, 1, imageBlack.color.a);
             TextLabel2.color = new Color(1, 1, 1, imageBlack.color.a);
@@ -90,16 +90,17 @@ public class FadeManager : MonoBehaviour
     IEnumerator FadeCoroutine(float pDuration)
     {
         float count = 0f;
-        imageBlack.color = new Color(1, 1, 0, 1 - count);
+        imageBlack.color = new Color(0, 0, 0, 1 - count);
 
         yield return new WaitForSeconds(pDuration);
 
         while (count < 1f)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             yield return null;
         }
+        gameObject.SetActive(false);
         yield return null;
     }
 
@@ -108,7 +109,7 @@ public class FadeManager : MonoBehaviour
         float count = 0;
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, count);
             yield return null;
         }
@@ -124,7 +125,7 @@ public class FadeManager : MonoBehaviour
 
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             yield return null;
         }
@@ -144,7 +145,7 @@ public class FadeManager : MonoBehaviour
         float count = 0;
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, count);
             TextLabel.color = new Color(1, 1, 1, imageBlack.color.a);
             TextLabel2.color = new Color(1, 1, 1, imageBlack.color.a);
@@ -161,7 +162,7 @@ public class FadeManager : MonoBehaviour
 
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             TextLabel.color = new Color(1, 1, 1, imageBlack.color.a);
             TextLabel2.color = new Color(1, 1, 1, imageBlack.color.a);
@@ -177,7 +178,7 @@ public class FadeManager : MonoBehaviour
         float count = 0;
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, count);
             yield return null;
         }
@@ -191,7 +192,7 @@ public class FadeManager : MonoBehaviour
 
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             yield return null;
         }
@@ -203,7 +204,7 @@ public class FadeManager : MonoBehaviour
         float count = 0;
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, count);
             yield return null;
         }
@@ -223,7 +224,7 @@ public class FadeManager : MonoBehaviour
 
         while (count < 1)
         {
-            count += Time.fixedDeltaTime / fadInOrOutTime;
+            count += Time.deltaTime / fadInOrOutTime;
             imageBlack.color = new Color(0, 0, 0, 1 - count);
             if (imageBlack.color.a < 0.5f && !CanPlay)
             {
@@ -258,6 +259,7 @@ public class FadeManager : MonoBehaviour
         {
             panel.SetActive(true);
         }
+        CanPlay = true;
         gameObject.SetActive(false);
         yield return null;
     }

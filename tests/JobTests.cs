@@ -407,9 +407,13 @@ public class JobTests : System.IDisposable
         Assert.Equal("", play.Shown("Panels"));
 
         play.Run("call UIManager.StartBlackAndFade 1");
-        Assert.Equal(1f, FadeManager.Instance.imageBlack.color.a);
+        Assert.Equal(new Color(0f, 0f, 0f, 1f), FadeManager.Instance.imageBlack.color);
         play.Run("wait 2");
         Assert.True(FadeManager.Instance.imageBlack.color.a <= 0f);
+        Assert.False(FadeManager.Instance.gameObject.activeSelf);
+
+        play.Run("call UIManager.ActivePanelForThisKeyWithoutFadding_andChangeCamera GameOver");
+        Assert.True(FadeManager.Instance.CanPlay);
         Assert.Contains("Exception: key does not exist", play.Run("call UIManager.ActivatePanel Nowhere"));
     }
 
