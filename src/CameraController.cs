@@ -97,7 +97,7 @@ public class CameraController : MonoBehaviour
             }
 
             transform.rotation = Quaternion.Lerp(startRotation, desiredRotation, Mathf.SmoothStep(0, 3, t));
-            t += Time.fixedDeltaTime * 1.5f;
+            t += Time.deltaTime * 1.5f;
             
             if (transform.rotation == desiredRotation)
             {

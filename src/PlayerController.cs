@@ -1015,7 +1015,7 @@ public class PlayerController : MonoBehaviour
         {
             other.transform.GetComponent<Follower>().PlayFlyAnimation();
             IncreaseFollowerCount(1);
-            if (nFollowerCount < 30)
+            if (nFollowerCount <= 30)
             {
                 other.transform.parent.name = "New Follower";
                 other.transform.GetComponent<BoxCollider>().enabled = false;

@@ -13,7 +13,7 @@ public class ScreenButtonHandler : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (Input.GetKeyDown (KeyCode.Space)) {
+		if (Input.GetKeyDown (KeyCode.Space) && nCount < goAnimals.Length) {
 			if (nCount > 0) {
 				goAnimals[nCount - 1].SetActive (false);
 			}

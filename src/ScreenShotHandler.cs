@@ -20,6 +20,7 @@ public class ScreenShotHandler : MonoBehaviour {
 			Rect rect = new Rect (0, 0, tex.width, tex.height);
 			tex2.ReadPixels (rect, 0, 0);
 			byte[] bar = tex2.EncodeToPNG ();
+			Destroy (tex2);
 			File.WriteAllBytes (Application.dataPath + "/" + txtName + ".png", bar);
 			RenderTexture.ReleaseTemporary (tex);
 			mycam.targetTexture = null;
