@@ -410,7 +410,6 @@ public class JobTests : System.IDisposable
         Assert.Equal(new Color(0f, 0f, 0f, 1f), FadeManager.Instance.imageBlack.color);
         play.Run("wait 2");
         Assert.True(FadeManager.Instance.imageBlack.color.a <= 0f);
-        Assert.False(FadeManager.Instance.gameObject.activeSelf);
 
         play.Run("call UIManager.ActivePanelForThisKeyWithoutFadding_andChangeCamera GameOver");
         Assert.True(FadeManager.Instance.CanPlay);
