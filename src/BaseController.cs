@@ -248,7 +248,7 @@ public class BaseController : MonoBehaviour
     {
         for (int nCount = 0; nCount < stair.Count; nCount++)
         {
-            stair[nCount] = goTower.transform.Find("Stairs").transform.Find("Stair_" + nCount).gameObject;
+            stair[nCount] = goTower.transform.Find("Stairs").Find("Stair_" + nCount).gameObject;
             stair[nCount].GetComponent<Hurdle>().hurdlePos = v3StairReferencePos[nCount];
             stair[nCount].GetComponent<Hurdle>().hurdleOrigPos = stair[nCount].transform.localPosition;
             stair[nCount].GetComponent<Hurdle>().hurdleType = Hurdle.HurdleType.none;
@@ -382,7 +382,7 @@ public class BaseController : MonoBehaviour
     {
         for(int a = 0; a < stair.Count; a++)
         {
-            if((a) % 2 == 0)
+            if(a % 2 == 0)
             {
                 nUnoccupiedIndexes.Add(a);
             }
@@ -453,7 +453,7 @@ public class BaseController : MonoBehaviour
     //entry point for hurdle's x, z
     private int GetRandomRangeByNum(int nNum, int p_hurdleCount)
     {
-        int nDiv = (int)nUnoccupiedIndexes.Count / p_hurdleCount;
+        int nDiv = nUnoccupiedIndexes.Count / p_hurdleCount;
 
         if (nNum <= 0)
         {
@@ -461,8 +461,8 @@ public class BaseController : MonoBehaviour
         }
         else
         {
-            nMin = (int)(nDiv * nNum);
-            nMax = (int)(nMin + (nDiv - 1));
+            nMin = nDiv * nNum;
+            nMax = nMin + (nDiv - 1);
             nRange = UnityEngine.Random.Range(nMin, nMax);
         }
 
@@ -472,7 +472,7 @@ public class BaseController : MonoBehaviour
     //entry point for diamond's x, z
     private int GetRandomDiamondRange(int nNum)
     {
-        int nDiv = (int)nUnoccupiedIndexes.Count / 5;
+        int nDiv = nUnoccupiedIndexes.Count / nDiamondCount;
 
         if (nNum <= 0)
         {
@@ -480,8 +480,8 @@ public class BaseController : MonoBehaviour
         }
         else
         {
-            nMin = (int)(nDiv * nNum);
-            nMax = (int)(nMin + (nDiv - 1));
+            nMin = nDiv * nNum;
+            nMax = nMin + (nDiv - 1);
             nDiamondRange = UnityEngine.Random.Range(nMin, nMax);
         }
 
@@ -491,24 +491,24 @@ public class BaseController : MonoBehaviour
     //entry point for moving stairs
     private int GetMovingStairRange(int nNum)
     {
-        float nDiv = (float)nUnoccupiedIndexes.Count / (float)nStairHurdleCount;
+        float fDiv = (float)nUnoccupiedIndexes.Count / nStairHurdleCount;
         if (nNum <= 0)
         {
-            nMovingStairRange = UnityEngine.Random.Range(1, (int)nDiv);
+            nMovingStairRange = UnityEngine.Random.Range(1, (int)fDiv);
         }
         else
         {
-            float nBeg = (int)(nDiv * nNum);
-            float nEnd = nBeg + (int)nDiv;
-            float nVal = UnityEngine.Random.Range(nBeg, nEnd);
-            nMovingStairRange = (int)nVal;
+            float fBeg = (int)(fDiv * nNum);
+            float fEnd = fBeg + (int)fDiv;
+            float fVal = UnityEngine.Random.Range(fBeg, fEnd);
+            nMovingStairRange = (int)fVal;
         }
 
         return nMovingStairRange;
     }
 
     // this one is for follower
-    private int GetFollowerRange(int n_num)
+    private int GetFollowerRange(int nNum)
     {
         switch (nFollowingCount)
         {
@@ -516,7 +516,7 @@ public class BaseController : MonoBehaviour
                 nFollowerRange = UnityEngine.Random.Range(5, nUnoccupiedIndexes.Count);
                 break;
             case 2:
-                if (n_num == 0)
+                if (nNum == 0)
                 {
                     nFollowerRange = UnityEngine.Random.Range(Mathf.Min(5, nUnoccupiedIndexes.Count / 2 - 1), nUnoccupiedIndexes.Count / 2);
                 }
@@ -526,11 +526,11 @@ public class BaseController : MonoBehaviour
                 }
                 break;
             case 3:
-                if (n_num == 0)
+                if (nNum == 0)
                 {
                     nFollowerRange = UnityEngine.Random.Range(Mathf.Min(5, nUnoccupiedIndexes.Count / 3 - 1), nUnoccupiedIndexes.Count / 3);
                 }
-                else if (n_num == 1)
+                else if (nNum == 1)
                 {
                     nFollowerRange = UnityEngine.Random.Range(nUnoccupiedIndexes.Count / 3, 2 * nUnoccupiedIndexes.Count / 3);
                 }
