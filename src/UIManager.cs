@@ -53,11 +53,8 @@ public class UIManager : MonoBehaviour {
 
     [Header("In Game Variables")]
     [SerializeField] Image imgBar;
-	[Header("In Game Variables")]
 	[SerializeField] Image imgPrevLevelCircle;
-	[Header("In Game Variables")]
 	[SerializeField] Image imgNextLevelCircle;
-    [Header("In Game Variables")]
     [SerializeField] Image imgTapToStart;
     [SerializeField] Text txtPrevLevel;
 	[SerializeField] Text txtNextLevel;
@@ -78,7 +75,6 @@ public class UIManager : MonoBehaviour {
 
     [Header("Setting UI Variables")]
 	[SerializeField] Image imgVolume;
-    [Header("Setting UI Variables")]
     [SerializeField] Image imgVibrate;
     [SerializeField] Sprite imgVolOn;
     [SerializeField] Sprite imgVolOff;
@@ -91,9 +87,7 @@ public class UIManager : MonoBehaviour {
 
     [Header("Skin Change UI Variables")]
     [SerializeField] Image imgPreview;
-	[Header("Skin Change UI Variables")]
 	[SerializeField] Image imgPreviewShadow;
-	[Header("Skin Change UI Variables")]
 	[SerializeField] Image imgBuyNotif;
     [SerializeField] Text txtDiamondCount2;
     [SerializeField] Button btnSkinChangeWatchVideoAd;
@@ -137,7 +131,6 @@ public class UIManager : MonoBehaviour {
 
     [Header("Game Over UI Variables")]
 	[SerializeField] Text txtGameOverBestScore;
-	[Header("Game Over UI Variables")]
 	[SerializeField] Text txtGameOverSteps;
 
     #endregion
@@ -154,7 +147,6 @@ public class UIManager : MonoBehaviour {
 
     [Header("Gatcha Variables")]
     [SerializeField] Image imgGatchaButton1;
-    [Header("Gatcha Variables")]
     [SerializeField] Image imgGatchaButton2;
     [SerializeField] Sprite spriteGatcha100;
     [SerializeField] Sprite spriteGatcha200;
@@ -527,14 +519,14 @@ public class UIManager : MonoBehaviour {
 		}
         // The thousands and the hundreds digit are both truncated, not rounded: 999 shows "999",
         // 2050 shows "2K" and 2399 shows "2.3K".
-        int nRem = n / 1000;
+        int nThousands = n / 1000;
         int nDecimal = n % 1000 / 100;
-        if(nRem <= 0){
+        if(nThousands <= 0){
             txtDiamondCount.text = n.ToString();
         }else if(nDecimal <= 0){
-            txtDiamondCount.text = nRem.ToString() + "K";
+            txtDiamondCount.text = nThousands.ToString() + "K";
         }else{
-            txtDiamondCount.text = nRem.ToString() + "." + nDecimal.ToString() + "K";
+            txtDiamondCount.text = nThousands.ToString() + "." + nDecimal.ToString() + "K";
         }
 
         txtDiamondCount2.text = txtDiamondCount.text;
@@ -559,8 +551,8 @@ public class UIManager : MonoBehaviour {
     /// Spawns a copy of the gem effect as a child of the header and activates it.
     /// </summary>
     public void TriggerAcquireDiamondAnim () {
-        GameObject go1 = Instantiate(goDiamondEffect, goHeader.transform) as GameObject;
-        go1.SetActive(true);
+        GameObject goEffect = Instantiate(goDiamondEffect, goHeader.transform);
+        goEffect.SetActive(true);
     }
 
     /// <summary>
@@ -715,16 +707,16 @@ public class UIManager : MonoBehaviour {
     /// level 2 fill half.
     /// </summary>
     public void IncreaseBar(int nFill){
-        float nIncreaseVal = 0f;
+        float fIncreaseVal = 0f;
         int nLevel = GameplayManager.Instance.GetLevel();
         if(nLevel <= 1){
-            nIncreaseVal = (float) 1f/(float) 50f;
+            fIncreaseVal = 1f/50f;
         }else if(nLevel == 2){
-            nIncreaseVal = (float) 1f/(float) 70f;
+            fIncreaseVal = 1f/70f;
         }else{
-            nIncreaseVal = (float) 1f/(float) 100f;
+            fIncreaseVal = 1f/100f;
         }
-        imgBar.fillAmount = nFill * nIncreaseVal;
+        imgBar.fillAmount = nFill * fIncreaseVal;
         // Unity clamps fillAmount to 0..1, so a full bar reads exactly 1; the next-level circle
         // then turns pink with white text, and back otherwise.
         if(imgBar.fillAmount >= 1f){
