@@ -62,7 +62,7 @@ public class GameplayManager : MonoBehaviour
     /// <summary>
     /// Handle for the delayed NextLevel call that follows a stage clear.
     /// </summary>
-    private Coroutine cr1;
+    private Coroutine crNextLevel;
 
     [Header("Audio Variables")]
     [SerializeField] private AudioSource asMain;
@@ -407,7 +407,7 @@ public class GameplayManager : MonoBehaviour
     /// Sends milestone events only for each level from 1 to 9 and for each multiple of 10 up to 50.
     /// For example, 7 sends "ReachedLevel7", 30 sends "ReachedLevel30", and 15 or 60 send nothing.
     /// </summary>
-    public void OnLeveLReachedEvent(int p_nLevel)
+    public void OnLevelReachedEvent(int p_nLevel)
     {
         string sEvent = "";
         
@@ -991,12 +991,12 @@ public class GameplayManager : MonoBehaviour
             }
             else
             {
-                cr1 = StartCoroutine(InitiateNextLevel());
+                crNextLevel = StartCoroutine(InitiateNextLevel());
             }
         } 
         else
         {
-            cr1 = StartCoroutine(InitiateNextLevel());
+            crNextLevel = StartCoroutine(InitiateNextLevel());
         }
 
     }
@@ -1131,7 +1131,7 @@ public class GameplayManager : MonoBehaviour
 
         NextLevel();
 
-        StopCoroutine(cr1);
+        StopCoroutine(crNextLevel);
     }
 
     /// <summary>

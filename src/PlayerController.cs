@@ -255,19 +255,19 @@ public class PlayerController : MonoBehaviour
             fTime += Time.deltaTime * 1.7f;
             for (int i = 0; i < goFollowingParent.transform.childCount; i++)
             {
-                int iInfinite = (nIndex - i) - 1;
-                int iFinite = (i - nIndex);
-                if (iInfinite >= 0)
+                int nLandingIndex = (nIndex - i) - 1;
+                int nInitialIndex = i - nIndex;
+                if (nLandingIndex >= 0)
                 {
-                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, BaseController.Instance.GetLandingPositionByIndex(iInfinite), Mathf.SmoothStep(0, 1.5f, fTime));
-                    Vector3 desiredRot = BaseController.Instance.GetLandingRotationByIndex(iInfinite);
+                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, BaseController.Instance.GetLandingPositionByIndex(nLandingIndex), Mathf.SmoothStep(0, 1.5f, fTime));
+                    Vector3 desiredRot = BaseController.Instance.GetLandingRotationByIndex(nLandingIndex);
                     Quaternion desiredRotQ = Quaternion.Euler(desiredRot.x, desiredRot.y, desiredRot.z);
                     goFollowers[i].transform.rotation = Quaternion.Lerp(goFollowers[i].transform.rotation, desiredRotQ, Mathf.SmoothStep(0, 2f, fTime));
                 }
                 else
                 {
-                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, v3InitialFollowerPos[iFinite], Mathf.SmoothStep(0, 2f, fTime));
-                    Vector3 desiredRot = v3InitialFollowerRot[iFinite];
+                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, v3InitialFollowerPos[nInitialIndex], Mathf.SmoothStep(0, 2f, fTime));
+                    Vector3 desiredRot = v3InitialFollowerRot[nInitialIndex];
                     Quaternion desiredRotQ = Quaternion.Euler(desiredRot.x, desiredRot.y, desiredRot.z);
                     goFollowers[i].transform.rotation = Quaternion.Lerp(goFollowers[i].transform.rotation, desiredRotQ, Mathf.SmoothStep(0, 2f, fTime));
                 }
@@ -380,7 +380,7 @@ public class PlayerController : MonoBehaviour
                         nextpos = BaseController.Instance.GetLandingPositionByIndex(nIndex);
                         nextpos = new Vector3(nextpos.x, nextpos.y + 0.5f, nextpos.z);
                         nextrot = BaseController.Instance.GetLandingRotationByIndex(nIndex);
-                        if (nIndex == (nBoostIndex))
+                        if (nIndex == nBoostIndex)
                         {
                             StartCoroutine(EndBoost());
                         }
@@ -399,19 +399,19 @@ public class PlayerController : MonoBehaviour
 
             for (int i = 0; i < goFollowingParent.transform.childCount; i++)
             {
-                int iInfinite = (nIndex - i) - 1;
-                int iFinite = (i - nIndex);
-                if (iInfinite >= 0)
+                int nLandingIndex = (nIndex - i) - 1;
+                int nInitialIndex = i - nIndex;
+                if (nLandingIndex >= 0)
                 {
-                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, BaseController.Instance.GetLandingPositionByIndex(iInfinite), fTimeThroughput);
-                    Vector3 desiredRot = BaseController.Instance.GetLandingRotationByIndex(iInfinite);
+                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, BaseController.Instance.GetLandingPositionByIndex(nLandingIndex), fTimeThroughput);
+                    Vector3 desiredRot = BaseController.Instance.GetLandingRotationByIndex(nLandingIndex);
                     Quaternion desiredRotQ = Quaternion.Euler(desiredRot.x, desiredRot.y, desiredRot.z);
                     goFollowers[i].transform.rotation = Quaternion.Lerp(goFollowers[i].transform.rotation, desiredRotQ, fTimeThroughput);
                 }
                 else
                 {
-                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, v3InitialFollowerPos[iFinite], fTimeThroughput);
-                    Vector3 desiredRot = v3InitialFollowerRot[iFinite];
+                    goFollowers[i].transform.position = Vector3.MoveTowards(goFollowers[i].transform.position, v3InitialFollowerPos[nInitialIndex], fTimeThroughput);
+                    Vector3 desiredRot = v3InitialFollowerRot[nInitialIndex];
                     Quaternion desiredRotQ = Quaternion.Euler(desiredRot.x, desiredRot.y, desiredRot.z);
                     goFollowers[i].transform.rotation = Quaternion.Lerp(goFollowers[i].transform.rotation, desiredRotQ, fTimeThroughput);
                 }
@@ -733,7 +733,7 @@ public class PlayerController : MonoBehaviour
 
         int nLevel = GameplayManager.Instance.GetHighestLevel();
 
-        GameplayManager.Instance.OnLeveLReachedEvent(nLevel);
+        GameplayManager.Instance.OnLevelReachedEvent(nLevel);
         UIManager.Instance.SetInGameLevelHeader(nLevel, nLevel + 1);
 
         ResetFollowerPosition();
@@ -857,7 +857,7 @@ public class PlayerController : MonoBehaviour
 
         t = 0f;
         nextpos = new Vector3(transform.position.x, transform.position.y - .5f, transform.position.z);
-        transform.GetComponent<BoxCollider>().center = new Vector2(0f, 0.6f);
+        transform.GetComponent<BoxCollider>().center = new Vector3(0f, 0.6f, 0f);
         transform.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
         yield return new WaitForSeconds(0f);
 
@@ -1029,7 +1029,7 @@ public class PlayerController : MonoBehaviour
         }
         else if (other.gameObject.tag == "stair")
         {
-            if ((isBoosted) && (nIndex) < (nBoostIndex - 1))
+            if (isBoosted && nIndex < nBoostIndex - 1)
             {
                 other.transform.GetComponent<Hurdle>().AnimateStairBreak();
                 other.transform.GetComponent<MeshRenderer>().enabled = false;
@@ -1062,7 +1062,7 @@ public class PlayerController : MonoBehaviour
         else if (other.gameObject.tag == "boost")
         {
             isReadyBoost = true;
-            Destroy(other.transform.parent.transform.parent.gameObject);
+            Destroy(other.transform.parent.parent.gameObject);
             ReadyBoost();
         }
 
