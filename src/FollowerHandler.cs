@@ -39,8 +39,8 @@ public class FollowerHandler : MonoBehaviour
 
         for (int n = 0; n < 30; n++)
         {
-            transform.GetChild(n).transform.localPosition = v3Pos[n];
-            transform.GetChild(n).transform.localEulerAngles = v3Rot[n];
+            transform.GetChild(n).localPosition = v3Pos[n];
+            transform.GetChild(n).localEulerAngles = v3Rot[n];
         }
         gameObject.SetActive(false);
     }

@@ -4,7 +4,7 @@ public class PlusOneTextAnimationHandler : MonoBehaviour {
 	[SerializeField]
 	private Animator anim;
  	private Color clr;
-	private float f, cf;
+	private float speed, alpha;
 	private bool isEnabled;	
 	private Vector3 finalpos;
 	[SerializeField]
@@ -18,12 +18,12 @@ public class PlusOneTextAnimationHandler : MonoBehaviour {
 	void Update () {
 
 		if (isEnabled) {
-			f += 0.01f;
-			goChild.transform.localPosition = Vector3.MoveTowards (goChild.transform.localPosition, finalpos, f);
+			speed += 0.01f;
+			goChild.transform.localPosition = Vector3.MoveTowards (goChild.transform.localPosition, finalpos, speed);
 			if (goChild.transform.localPosition.y > 0.9f) {
-				cf -= 0.2f;
+				alpha -= 0.2f;
 			}
-			goChild.GetComponent<TextMesh> ().color = new Color (clr.r, clr.g, clr.b, cf);
+			goChild.GetComponent<TextMesh> ().color = new Color (clr.r, clr.g, clr.b, alpha);
 			if (goChild.transform.localPosition.y >= 1.6f) {
 				Destroy (gameObject);
 			}
@@ -43,8 +43,8 @@ public class PlusOneTextAnimationHandler : MonoBehaviour {
 
     private void OnEnable()
     {
-        this.f = 0;
-        this.cf = 1;
+        this.speed = 0;
+        this.alpha = 1;
         finalpos = new Vector3(0, 1.6f, 0);
         this.isEnabled = true;
         clr = goChild.GetComponent<TextMesh>().color;

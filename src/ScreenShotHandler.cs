@@ -19,9 +19,9 @@ public class ScreenShotHandler : MonoBehaviour {
 			Texture2D tex2 = new Texture2D (tex.width, tex.height, TextureFormat.ARGB32, false);
 			Rect rect = new Rect (0, 0, tex.width, tex.height);
 			tex2.ReadPixels (rect, 0, 0);
-			byte[] bar = tex2.EncodeToPNG ();
+			byte[] bytes = tex2.EncodeToPNG ();
 			Destroy (tex2);
-			File.WriteAllBytes (Application.dataPath + "/" + txtName + ".png", bar);
+			File.WriteAllBytes (Application.dataPath + "/" + txtName + ".png", bytes);
 			RenderTexture.ReleaseTemporary (tex);
 			mycam.targetTexture = null;
 		}

@@ -20,6 +20,6 @@ public class StepAnimationHandler : MonoBehaviour {
 	}
     
 	public void EndAnim(){
-		Destroy (this.transform.gameObject);
+		Destroy (gameObject);
 	}
 }
