@@ -1,5 +1,5 @@
-// One test a job of shared/jobs.md, each run from a fresh launch of scene "Main" (or "Screenshots")
-// with the example's commands.
+// One test for each job the README lists, each run from a fresh launch of scene "Main" (or
+// "Screenshots") with the example's commands.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
